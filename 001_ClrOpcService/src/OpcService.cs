@@ -1,0 +1,58 @@
+using System;
+using System.ServiceProcess;
+using System.Security.Permissions;
+using Galtenor.OPC.ServerToolkit.CLRWrapper;
+
+using Winapi = ClrOpcService.Winapi;
+
+namespace ClrOpcService
+{
+    public class OpcService : ServiceBase
+    {
+        internal static Guid ServerGuid = new Guid("{304B98CC-C9A7-4258-8DD1-85532FA664C6}");
+        OPCDAServer Server;
+    
+        public OpcService()
+        {
+            this.CanShutdown = true;
+            this.ServiceName = Program.ServiceName;
+        }
+        
+        protected override void OnStart(string[] args)
+        {
+
+            Winapi.CoInitializeSecurity(IntPtr.Zero,
+                              -1,
+                              IntPtr.Zero,
+                              IntPtr.Zero,
+                              Winapi.RpcAuthnLevel.Pkt,
+                              Winapi.RpcImpLevel.Identify,
+                              IntPtr.Zero,
+                              Winapi.EoAuthnCap.None,
+                              IntPtr.Zero);
+
+            Server = new OPCDAServer();
+            Server.Initialize(ServerGuid, 50, 50, ServerOptions.CoInitMultiThreaded, '.', 100);
+            
+            for (int i = 0; i < 10; i++)
+                Server.CreateTag(i, "Service.Tag" + i, AccessRights.Read | AccessRights.Write, "tag" + i);
+
+            Server.BeginUpdate();
+            Server.EndUpdate(true);
+            Server.Events.ServerReleased += new ServerReleasedEventHandler(Events_ServerReleased);
+            Server.RegisterClassObject();
+
+        }
+
+        void Events_ServerReleased(object sender, ServerReleasedArgs e)
+        {
+            Server.RevokeClassObject();
+            Stop();
+        }
+
+        protected override void OnStop()
+        {
+           
+        }
+    }
+}
