@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Runtime.InteropServices;
 
@@ -8,7 +9,27 @@ namespace Galtenor.OPC.ServerToolkit.CLRWrapper
     {
         [DllImport("kernel32.dll")]
         public static extern uint ConvertDefaultLocale(uint locale);
+
+        [DllImport("ole32.dll")]
+        public static extern int CoInitializeEx(IntPtr reserved, uint coInit);
+
+        [DllImport("ole32.dll")]
+        public static extern int CoRegisterClassObject(ref Guid clsid,
+                                                       [MarshalAs(UnmanagedType.IUnknown)] object classObject,
+                                                       uint context, uint flags, out uint cookie);
+
+        [DllImport("ole32.dll")]
+        public static extern int CoRevokeClassObject(uint cookie);
     };
+
+    /// <summary>
+    /// The cultures that the server supports.
+    /// </summary>
+    public class CulturesList : List<CultureInfo> { };
+
+    public class ReadItemsArgs : EventArgs { };
+
+    public class WriteItemsArgs : EventArgs { };
 
     /// <summary>
     /// A Windows file time (100 ns ticks, UTC) held as a 64-bit value.

@@ -200,6 +200,10 @@ namespace Galtenor.OPC.ServerToolkit.CLRWrapper
         /// </summary>
         NoAccessPaths = 8,
         /// <summary>
+        /// The server joins COM in the multithreaded apartment rather than a single-threaded one.
+        /// </summary>
+        CoInitMultiThreaded = 16,
+        /// <summary>
         /// the [out] BSTRs of this interfaces are  
         /// not  filled in the automation proxy!  
         /// the client will own the Strings and has to free them using SysFreeString. 
