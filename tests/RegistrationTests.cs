@@ -32,6 +32,7 @@ public class RegistrationTests
         {
             Assert.Equal("ClrOpcService", key.GetValue(""));
             Assert.Equal("ClrOpcService", key.GetValue("LocalService"));
+            Assert.Equal(4, key.GetValue("AuthenticationLevel"));
         }
         Assert.Equal("ClrOpcService", DefaultValue(progId));
         Assert.Equal(id, DefaultValue(progId + @"\CLSID"));

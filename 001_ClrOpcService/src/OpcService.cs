@@ -1,5 +1,6 @@
 using System;
 using System.ServiceProcess;
+using System.Runtime.InteropServices;
 using System.Security.Permissions;
 using Galtenor.OPC.ServerToolkit.CLRWrapper;
 
@@ -21,15 +22,18 @@ namespace ClrOpcService
         protected override void OnStart(string[] args)
         {
 
-            Winapi.CoInitializeSecurity(IntPtr.Zero,
-                              -1,
+            // COM reads who may connect, and the authentication level, from the server's AppID.
+            IntPtr appId = Helper.GuidToHGlobal(ServerGuid);
+            Winapi.CoInitializeSecurity(appId,
+                              0,
                               IntPtr.Zero,
                               IntPtr.Zero,
-                              Winapi.RpcAuthnLevel.Pkt,
-                              Winapi.RpcImpLevel.Identify,
+                              Winapi.RpcAuthnLevel.Default,
+                              Winapi.RpcImpLevel.Default,
                               IntPtr.Zero,
-                              Winapi.EoAuthnCap.None,
+                              Winapi.EoAuthnCap.AppID,
                               IntPtr.Zero);
+            Marshal.FreeHGlobal(appId);
 
             Server = new OPCDAServer();
             Server.Initialize(ServerGuid, 50, 50, ServerOptions.CoInitMultiThreaded, '.', 100);

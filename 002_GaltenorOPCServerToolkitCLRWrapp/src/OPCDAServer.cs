@@ -136,7 +136,7 @@ namespace Galtenor.OPC.ServerToolkit.CLRWrapper
 
         /// <summary>
         /// Writes COM's and OPC's registration of the server under HKEY_CLASSES_ROOT: its class,
-        /// the service that COM starts it through, and its ProgID.
+        /// the service that COM starts it through with its authentication level, and its ProgID.
         /// </summary>
         public static void RegisterServer(Guid clsid, string vendor, string name, string progId, string version, string serviceName)
         {
@@ -155,6 +155,7 @@ namespace Galtenor.OPC.ServerToolkit.CLRWrapper
             {
                 key.SetValue("", name);
                 key.SetValue("LocalService", serviceName);
+                key.SetValue("AuthenticationLevel", 4); // RPC_C_AUTHN_LEVEL_PKT
             }
             using (RegistryKey key = Registry.ClassesRoot.CreateSubKey(progId))
             {
