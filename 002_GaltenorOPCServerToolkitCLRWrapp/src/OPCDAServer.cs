@@ -45,10 +45,6 @@ namespace Galtenor.OPC.ServerToolkit.CLRWrapper
         private const uint REGCLS_MULTIPLEUSE = 0x1;
 
         private Guid m_clsid;
-        private int m_scanRate;
-        private int m_updateRate;
-        private ServerOptions m_options;
-        private char m_branchSeparator;
         private int m_maxTags;
         private uint m_cookie;
         private ServerEvents m_events = new ServerEvents();
@@ -60,16 +56,13 @@ namespace Galtenor.OPC.ServerToolkit.CLRWrapper
         }
 
         /// <summary>
-        /// Keeps the server's settings and joins COM in the apartment that the options name.
-        /// The two rates are in milliseconds.
+        /// Keeps the server's clsid and tag limit and joins COM in the apartment that the options name.
+        /// Nothing in this library scans, updates on a timer or browses branches, so the two rates
+        /// (in milliseconds) and the branch separator are not kept.
         /// </summary>
         public ErrorCodes Initialize(Guid clsid, int scanRate, int updateRate, ServerOptions options, char branchSeparator, int maxTags)
         {
             m_clsid = clsid;
-            m_scanRate = scanRate;
-            m_updateRate = updateRate;
-            m_options = options;
-            m_branchSeparator = branchSeparator;
             m_maxTags = maxTags;
             return (ErrorCodes)NativeMethods.CoInitializeEx(IntPtr.Zero,
                 (options & ServerOptions.CoInitMultiThreaded) != 0 ? COINIT_MULTITHREADED : COINIT_APARTMENTTHREADED);
