@@ -4,8 +4,6 @@ using System.Runtime.InteropServices;
 using System.Security.Permissions;
 using Galtenor.OPC.ServerToolkit.CLRWrapper;
 
-using Winapi = ClrOpcService.Winapi;
-
 namespace ClrOpcService
 {
     public class OpcService : ServiceBase

@@ -1,5 +1,3 @@
-using Galtenor.OPC.ServerToolkit.CLRWrapper;
-
 namespace Galtenor.OPC.ServerToolkit.CLRWrapper
 {
 	#region Event delegates ---------------------------------------
