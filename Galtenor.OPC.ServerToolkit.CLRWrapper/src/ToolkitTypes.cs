@@ -119,8 +119,8 @@ namespace Galtenor.OPC.ServerToolkit.CLRWrapper
         [MarshalAs(UnmanagedType.U2)]
         private Int16 m_code;
 
-        public static Quality Bad = new Quality((UInt16)0x0000);
-        public static Quality Good = new Quality((UInt16)0x00C0);
+        public static Quality Bad = new Quality(QualityBits.bad);
+        public static Quality Good = new Quality(QualityBits.good);
         /// <summary>
         /// Stored as -1 internally; Code returns 0xFFFF again.
         /// </summary>
@@ -151,18 +151,18 @@ namespace Galtenor.OPC.ServerToolkit.CLRWrapper
         public LimitBits LimitStatus
         {
             // Only bits 0x03 are read, so vendor and quality bits never leak into the result.
-            get { return (LimitBits)((m_code & 0x0003)); }
+            get { return (LimitBits)(m_code & (Int32)QualityMasks.limitMask); }
             // The value must stay within 0x03 because it is OR-ed in unmasked. Example: Good
             // (0xC0) with limit 1 gives 0xC1.
-            set { m_code = (Int16)(m_code & (~0x0003) | (Int32)value); }
+            set { m_code = (Int16)(m_code & ~(Int32)QualityMasks.limitMask | (Int32)value); }
         }
 
         public QualityBits QualityStatus
         {
-            get { return (QualityBits)((m_code & 0x00FC)); }
+            get { return (QualityBits)(m_code & (Int32)QualityMasks.qualityMask); }
             // The value must stay within 0x00FC because it is OR-ed in unmasked; the limit and
             // vendor bits are kept.
-            set { m_code = (Int16)(m_code & (~0x00FC) | (Int32)value); }
+            set { m_code = (Int16)(m_code & ~(Int32)QualityMasks.qualityMask | (Int32)value); }
         }
 
         public Byte VendorStatus
@@ -170,7 +170,7 @@ namespace Galtenor.OPC.ServerToolkit.CLRWrapper
             // Example: vendor byte 0x12 on code 0xC1 gives 0x12C1. The narrowing to Int16 relies
             // on unchecked arithmetic; under checked arithmetic a vendor byte of 0x80 or more
             // would throw.
-            set { m_code = (Int16)(m_code & (~0xFF00) | (value << 8)); }
+            set { m_code = (Int16)(m_code & ~(Int32)QualityMasks.vendorMask | (value << 8)); }
         }
 
         public UInt16 Code
@@ -220,13 +220,13 @@ namespace Galtenor.OPC.ServerToolkit.CLRWrapper
         public bool IsBad
         {
             [return: MarshalAs(UnmanagedType.U1)]
-            get { return ((m_code & 0xC0) == 0x00); }
+            get { return ((m_code & 0xC0) == (Int32)QualityBits.bad); }
         }
 
         public bool IsUncertain
         {
             [return: MarshalAs(UnmanagedType.U1)]
-            get { return ((m_code & 0xC0) == 0x40); }
+            get { return ((m_code & 0xC0) == (Int32)QualityBits.uncertain); }
         }
 
         /// <summary>
@@ -235,7 +235,7 @@ namespace Galtenor.OPC.ServerToolkit.CLRWrapper
         public bool IsGood
         {
             [return: MarshalAs(UnmanagedType.U1)]
-            get { return ((m_code & 0xC0) == 0xC0); }
+            get { return ((m_code & 0xC0) == (Int32)QualityBits.good); }
         }
     };
 
