@@ -37,7 +37,7 @@ namespace ClrOpcService
             Server.Initialize(ServerGuid, 50, 50, ServerOptions.CoInitMultiThreaded, '.', 100);
             
             for (int i = 0; i < 10; i++)
-                Server.CreateTag(i, "Service.Tag" + i, AccessRights.readable | AccessRights.writable, "tag" + i);
+                Server.CreateTag(i, "Service.Tag" + i, AccessRights.readWritable, "tag" + i);
 
             Server.BeginUpdate();
             Server.EndUpdate(true);
